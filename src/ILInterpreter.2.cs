@@ -1,0 +1,498 @@
+using System;
+using System.Reflection;
+
+public partial class ILInterpreter
+{
+    private sealed partial class SByteValue : StackValue
+    {
+        public override void Store(object e)
+        {
+            sbyteValue = Convert.ToSByte(e);
+        }
+
+        public override sbyte ToSByte()
+        {
+            return sbyteValue;
+        }
+
+        public override AccessorBase AsNumeric()
+        {
+            var result = ToInt322();
+            return new Int32Value(result);
+        }
+
+        public override object Load()
+        {
+            return sbyteValue;
+        }
+
+        public override ushort ToUInt16()
+        {
+            var value = sbyteValue;
+            return (ushort)value;
+        }
+
+        public override short ToInt16()
+        {
+            return sbyteValue;
+        }
+
+        public override int ToInt322()
+        {
+            return sbyteValue;
+        }
+
+        public override StackValue Duplicate()
+        {
+            var value = sbyteValue;
+            return new SByteValue(value);
+        }
+
+        public override uint ToUInt32()
+        {
+            return (uint)sbyteValue;
+        }
+    }
+
+    private sealed class UInt32Value : StackValue
+    {
+        private uint uintValue;
+
+        public override byte ToByte()
+        {
+            var value = uintValue;
+            return (byte)value;
+        }
+
+        public override void Store(object e)
+        {
+            var result = Convert.ToUInt32(e);
+            uintValue = result;
+        }
+
+        public override sbyte ToSByte()
+        {
+            var value = uintValue;
+            return (sbyte)value;
+        }
+
+        public override int ToInt322()
+        {
+            return (int)uintValue;
+        }
+
+        public override ushort ToUInt16()
+        {
+            return (ushort)uintValue;
+        }
+
+        public override short ToInt16()
+        {
+            return (short)uintValue;
+        }
+
+        public override object Load()
+        {
+            return uintValue;
+        }
+
+        public override uint ToUInt32()
+        {
+            return uintValue;
+        }
+
+        public override StackValue Duplicate()
+        {
+            return new UInt32Value(uintValue);
+        }
+
+        public UInt32Value(uint value)
+        {
+            uintValue = value;
+        }
+
+        public override AccessorBase AsNumeric()
+        {
+            var result = ToInt322();
+            return new Int32Value(result);
+        }
+    }
+
+    private sealed partial class UInt64Value : StackValue
+    {
+        private ulong ulongValue;
+
+        public override ushort ToUInt16()
+        {
+            return (ushort)ulongValue;
+        }
+
+        public override object Load()
+        {
+            var value = ulongValue;
+            return value;
+        }
+
+        public override uint ToUInt32()
+        {
+            return (uint)ulongValue;
+        }
+
+        public override void Store(object e)
+        {
+            ulongValue = Convert.ToUInt64(e);
+        }
+
+        public override long ToInt64()
+        {
+            return (long)ulongValue;
+        }
+
+        public override StackValue Duplicate()
+        {
+            return new UInt64Value(ulongValue);
+        }
+
+        public override int ToInt322()
+        {
+            return (int)ulongValue;
+        }
+
+        public override byte ToByte()
+        {
+            var value = ulongValue;
+            return (byte)value;
+        }
+
+        public override short ToInt16()
+        {
+            var value = ulongValue;
+            return (short)value;
+        }
+
+        public override sbyte ToSByte()
+        {
+            var value = ulongValue;
+            return (sbyte)value;
+        }
+
+        public override AccessorBase AsNumeric()
+        {
+            return new Int64Value(ToInt64());
+        }
+
+        public override ulong ToUInt64()
+        {
+            return ulongValue;
+        }
+
+        public override Type GetSystemType()
+        {
+            return typeof(ulong);
+        }
+    }
+
+    private sealed partial class BoxedValue : AccessorBase
+    {
+        private object objectValue;
+
+        public override StackValue Duplicate()
+        {
+            var value = objectValue;
+            return new BoxedValue(value);
+        }
+
+        public override object Load()
+        {
+            return objectValue;
+        }
+
+        public override TypeCode GetTypeCode()
+        {
+            return TypeCode.Object;
+        }
+
+        public override void Store(object e)
+        {
+            objectValue = e;
+        }
+
+        public override bool ToBoolean()
+        {
+            return objectValue != null;
+        }
+
+        public static StackValue CompareValues(StackValue first, StackValue second)
+        {
+            var left = first.Load();
+            var right = second.Load();
+            int result;
+            if (left == right)
+            {
+                result = 8;
+            }
+            else if (right != null)
+            {
+                result = 64;
+            }
+            else
+            {
+                result = 16;
+            }
+
+            return new Int32Value(result);
+        }
+    }
+
+    private sealed partial class BitwiseOps : AccessorBase
+    {
+        private Type valueType;
+        private StackValue innerValue;
+        private object rawObject;
+
+        public override void Store(object e)
+        {
+            rawObject = e;
+            var result = FromObject(e);
+            innerValue = result;
+        }
+
+        public static unsafe StackValue Add(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
+        {
+            var pointer = left is BitwiseOps ? (BitwiseOps)left : (BitwiseOps)right;
+            IntPtr address;
+            if (pointer.GetTypeCode() == TypeCode.UInt32)
+            {
+                int sum;
+                if (isUnsigned)
+                {
+                    var first = left.ToUInt32();
+                    var second = right.ToUInt32();
+                    sum = (int)(checkOverflow ? checked(first + second) : first + second);
+                }
+                else
+                {
+                    var first = left.ToInt322();
+                    var second = right.ToInt322();
+                    sum = checkOverflow ? checked(first + second) : first + second;
+                }
+
+                address = new IntPtr(sum);
+            }
+            else if (isUnsigned)
+            {
+                var first = left.ToUInt64();
+                var second = right.ToUInt64();
+                var sum = checkOverflow ? checked(first + second) : first + second;
+                address = new IntPtr((long)sum);
+            }
+            else
+            {
+                var first = left.ToInt64();
+                var second = right.ToInt64();
+                var sum = checkOverflow ? checked(first + second) : first + second;
+                address = new IntPtr(sum);
+            }
+
+            object item = Pointer.Box(address.ToPointer(), pointer.GetSystemType());
+            return new BitwiseOps(item, pointer.GetSystemType());
+        }
+
+        public override IntPtr ToNativeInt()
+        {
+            return innerValue.ToNativeInt();
+        }
+
+        public override TypeCode GetTypeCode()
+        {
+            return IntPtr.Size == 4 ? TypeCode.UInt32 : TypeCode.UInt64;
+        }
+
+        public override long ToInt64()
+        {
+            return innerValue.ToInt64();
+        }
+
+        public override StackValue Duplicate()
+        {
+            var item = rawObject;
+            var type = valueType;
+            return new BitwiseOps(item, type);
+        }
+
+        public override unsafe void* ToPointer2()
+        {
+            return Pointer.Unbox(rawObject);
+        }
+
+        public override double ToDouble()
+        {
+            return innerValue.ToDouble();
+        }
+
+        private static unsafe StackValue FromObject(object boxedPointer)
+        {
+            IntPtr value;
+            if (boxedPointer != null)
+            {
+                value = new IntPtr(Pointer.Unbox(boxedPointer));
+            }
+            else
+            {
+                value = IntPtr.Zero;
+            }
+
+            if (IntPtr.Size == 4)
+            {
+                return new Int32Value(value.ToInt32());
+            }
+
+            return new Int64Value(value.ToInt64());
+        }
+
+        public static unsafe StackValue Subtract(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
+        {
+            var pointer = left is BitwiseOps ? (BitwiseOps)left : (BitwiseOps)right;
+            IntPtr address;
+            if (pointer.GetTypeCode() == TypeCode.UInt32)
+            {
+                int difference;
+                if (isUnsigned)
+                {
+                    var first = left.ToUInt32();
+                    var second = right.ToUInt32();
+                    difference = (int)(checkOverflow ? checked(first - second) : first - second);
+                }
+                else
+                {
+                    var first = left.ToInt322();
+                    var second = right.ToInt322();
+                    difference = checkOverflow ? checked(first - second) : first - second;
+                }
+
+                address = new IntPtr(difference);
+            }
+            else if (isUnsigned)
+            {
+                var first = left.ToUInt64();
+                var second = right.ToUInt64();
+                var difference = checkOverflow ? checked(first - second) : first - second;
+                address = new IntPtr((long)difference);
+            }
+            else
+            {
+                var first = left.ToInt64();
+                var second = right.ToInt64();
+                var difference = checkOverflow ? checked(first - second) : first - second;
+                address = new IntPtr(difference);
+            }
+
+            object item = Pointer.Box(address.ToPointer(), pointer.GetSystemType());
+            return new BitwiseOps(item, pointer.GetSystemType());
+        }
+
+        public override uint ToUInt32()
+        {
+            return innerValue.ToUInt32();
+        }
+
+        public override UIntPtr ToNativeUInt()
+        {
+            return innerValue.ToNativeUInt();
+        }
+
+        public override byte ToByte()
+        {
+            return innerValue.ToByte();
+        }
+
+        public override object ConvertTo(Type type, bool v)
+        {
+            return innerValue.ConvertTo(type, v);
+        }
+
+        public override short ToInt16()
+        {
+            return innerValue.ToInt16();
+        }
+
+        public override ushort ToUInt16()
+        {
+            return innerValue.ToUInt16();
+        }
+
+        public override object Load()
+        {
+            return rawObject;
+        }
+
+        public override ulong ToUInt64()
+        {
+            return innerValue.ToUInt64();
+        }
+
+        public override float ToSingle()
+        {
+            return innerValue.ToSingle();
+        }
+
+        public override int ToInt322()
+        {
+            return innerValue.ToInt322();
+        }
+
+        public override Type GetSystemType()
+        {
+            return valueType;
+        }
+
+        public override sbyte ToSByte()
+        {
+            return innerValue.ToSByte();
+        }
+
+        public override bool ToBoolean()
+        {
+            return rawObject != null;
+        }
+
+        public static StackValue Compare(StackValue left, StackValue right, bool isUnsigned)
+        {
+            var pointer = left is BitwiseOps ? (BitwiseOps)left : (BitwiseOps)right;
+            int order;
+            if (pointer.GetTypeCode() == TypeCode.UInt32)
+            {
+                order = isUnsigned
+                    ? left.ToUInt32().CompareTo(right.ToUInt32())
+                    : left.ToInt322().CompareTo(right.ToInt322());
+            }
+            else
+            {
+                order = isUnsigned
+                    ? left.ToUInt64().CompareTo(right.ToUInt64())
+                    : left.ToInt64().CompareTo(right.ToInt64());
+            }
+
+            int result;
+            if (order == 0)
+            {
+                result = 8;
+            }
+            else if (order < 0)
+            {
+                result = 64;
+            }
+            else
+            {
+                result = 16;
+            }
+
+            return new Int32Value(result);
+        }
+    }
+
+    private sealed partial class ObjectAccessor : AccessorBase
+    {
+        private object referenceValue;
+    }
+}
