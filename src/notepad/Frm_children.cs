@@ -379,10 +379,10 @@ namespace notepad
 		{
 			if(myfile.Exists)
 			{
-				// Attaches to whichever form is active at this moment. When the main window's Open
-				// menu triggers this, that form is the main window, so the child appears inside
-				// it.
-				this.MdiParent=Form.ActiveForm;
+				// A window without a parent attaches to whichever form is active at this moment.
+				// When the main window's Open menu triggers this, that form is the main window, so
+				// the child appears inside it; a window that has one, as on a drop, keeps it.
+				if(this.MdiParent==null)this.MdiParent=Form.ActiveForm;
 				this.Text=myfile.FullName;
 				try
 				{
@@ -593,7 +593,8 @@ namespace notepad
 			{
 				//最后增加 回车和换行，共两位
 				sitesum+=txt_body.Lines[i].Length+2;
-				if(startp<=sitesum )
+				// The first line whose end lies past the caret holds it.
+				if(startp<sitesum )
 				{			
 					// The column offset is the caret position minus lastsitesum, the total length
 					// of the earlier lines including their breaks. Both are zero-based, hence the
@@ -601,6 +602,7 @@ namespace notepad
 					if(i==0) j=startp;
 					else j=startp-lastsitesum;
 					text="行:"+(i+1).ToString()+"　　列:"+(j+1).ToString();
+					break;
 				}
 				lastsitesum+=txt_body.Lines[i].Length+2;
 			}

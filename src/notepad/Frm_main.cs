@@ -138,6 +138,7 @@ namespace notepad
 			this.MIF_saveall.Enabled = false;
 			this.MIF_saveall.Index = 3;
 			this.MIF_saveall.Text = "保存全部(&Sa)";
+			this.MIF_saveall.Click += new System.EventHandler(this.MIF_saveall_Click);
 			// 
 			// MenuItem9
 			// 
@@ -203,6 +204,7 @@ namespace notepad
 			// 
 			this.MIH_about.Index = 0;
 			this.MIH_about.Text = "关于(&A)";
+			this.MIH_about.Click += new System.EventHandler(this.MIH_about_Click);
 
 			this.printDocument.PrintPage+=new PrintPageEventHandler(printDocument_PrintPage);
 			// 
@@ -287,13 +289,28 @@ namespace notepad
 
 		private void MIF_save_Click(object sender, System.EventArgs e)
 		{
-			Frm_children frm_child=new Frm_children();
-			frm_child.GetFileSave();
+			Frm_children frm_child=this.ActiveMdiChild as Frm_children;
+			if(frm_child!=null)
+				frm_child.GetFileSave();
+		}
+
+		private void MIF_saveall_Click(object sender, System.EventArgs e)
+		{
+			foreach(Form frm in this.MdiChildren)
+				((Frm_children)frm).GetFileSave();
+		}
+
+		private void MIH_about_Click(object sender, System.EventArgs e)
+		{
+			MessageBox.Show(this.Text,MIH_about.Text);
 		}
 
 		private void printDocument_PrintPage(object sender, PrintPageEventArgs e)
 		{
-
+			// Prints the active window's text in its own font, inside the page margins.
+			Frm_children frm_child=this.ActiveMdiChild as Frm_children;
+			if(frm_child!=null)
+				e.Graphics.DrawString(frm_child.txt_body.Text,frm_child.txt_body.Font,Brushes.Black,e.MarginBounds);
 		}
 
 		private void MIF_pageset_Click(object sender, System.EventArgs e)
@@ -336,6 +353,11 @@ namespace notepad
 			{
 				try
 				{
+					// Each dropped file opens in a child window of its own, read as a drop on a
+					// child reads it.
+					Frm_children frm_child=new Frm_children();
+					frm_child.MdiParent=this;
+					frm_child.DragFileOpen(new string[]{a.GetValue(i).ToString()});
 				}
 				catch(Exception ex)
 				{
