@@ -58,8 +58,11 @@ namespace Notepad
 
             if (target.Height == 0)
             {
+                // A closed block measures 0 high, so the open height is that of its text laid out
+                // at the block's width.
+                TextBlock measure = new TextBlock { Text = target.Text, TextWrapping = target.TextWrapping, FontFamily = target.FontFamily, FontSize = target.FontSize, Width = target.ActualWidth };
                 DA.From = 0.0;
-                DA.To = target.ActualHeight;
+                DA.To = measure.ActualHeight;
             }
             else
             {

@@ -91,12 +91,14 @@ namespace Notepad
 
             if (Confirmation == MessageBoxResult.OK)
             {
-                if (this.PageMode.Equals("createnew"))
+                // With QuickSaveByDefaultSetting on, a new note is quick saved too.
+                bool QuickSaveByDefault;
+                if (this.PageMode.Equals("createnew") && !(MySettings.TryGetValue<bool>("QuickSaveByDefaultSetting", out QuickSaveByDefault) && QuickSaveByDefault))
                 {
                     NoteTitleFlyOut_Storyboard.Completed += this.SaveAs_Click;
                     NoteTitleFlyOut_Storyboard.Begin(); NavigatingFrom_GrayOut_Storyboard.Begin();
                 }
-                else if (this.PageMode.Equals("edit"))
+                else
                 {
                     this.QuickSave_Click(sender, e);
                 }

@@ -3,7 +3,6 @@ using System.Windows;
 using System.IO.IsolatedStorage;
 using Microsoft.Phone.Controls;
 using System.Windows.Navigation;
-using GlobalsNameSpace;
 
 namespace Notepad
 {

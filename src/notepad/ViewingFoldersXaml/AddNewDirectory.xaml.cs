@@ -131,7 +131,7 @@ namespace Notepad.ViewingFoldersXaml {
             NewDirectoryNameTextBox.Focus();
             if (this.NavigationContext.QueryString.TryGetValue("filepath", out filepath) &&
                 this.NavigationContext.QueryString.TryGetValue("directory", out currentdirectory) &&
-                this.NavigationContext.QueryString.TryGetValue("filepath", out type)) {
+                this.NavigationContext.QueryString.TryGetValue("type", out type)) {
 
                 this.CurrentFilePath = filepath;
                 this.CurrentDirectory = currentdirectory;

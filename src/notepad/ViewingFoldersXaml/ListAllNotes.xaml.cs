@@ -143,7 +143,7 @@ namespace Notepad
         {
             if (ListItemCollection.Count == 0)
             {
-                if (CurrentDirectory.Equals("垃圾箱"))
+                if (CurrentDirectory.Equals("trash"))
                 {
                     NoContentTextBlock.Text = "目前在垃圾桶中没有项目。";
                 }
