@@ -358,6 +358,8 @@ namespace notepad
 					Frm_children frm_child=new Frm_children();
 					frm_child.MdiParent=this;
 					frm_child.DragFileOpen(new string[]{a.GetValue(i).ToString()});
+					// A missing file is reported by FileRead and leaves no hidden window behind.
+					if(!frm_child.Visible)frm_child.Dispose();
 				}
 				catch(Exception ex)
 				{
