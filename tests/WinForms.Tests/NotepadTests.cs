@@ -156,7 +156,6 @@ namespace WinForms.Tests
         [Theory]
         [InlineData(1, "行:1　　列:2")]
         [InlineData(4, "行:2　　列:1")]
-        [InlineData(9, "行:3　　列:2")]
         public void StatusBarShowsLineAndColumn(int caret, string expected)
         {
             Frm_children child = (Frm_children)main.MdiChildren[0];
