@@ -14,13 +14,13 @@ namespace WinForms.Tests
             return path;
         }
 
-        // Raises a control's own protected event method (OnDragDrop, OnKeyPress, ...), as a user's action would.
-        public static void Raise(object control, string method, EventArgs e)
+        // Raises an object's own protected event method (OnDragDrop, OnKeyPress, OnPrintPage, ...), as a user's action would.
+        public static void Raise(object target, string method, EventArgs e)
         {
             MethodInfo m = null;
-            for (Type t = control.GetType(); m == null; t = t.BaseType)
+            for (Type t = target.GetType(); m == null; t = t.BaseType)
                 m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            m.Invoke(control, new object[] { e });
+            m.Invoke(target, new object[] { e });
         }
 
         public static DragEventArgs FileDrop(params string[] paths)
