@@ -379,9 +379,8 @@ namespace notepad
 		{
 			if(myfile.Exists)
 			{
-				// A window without a parent attaches to whichever form is active at this moment.
-				// When the main window's Open menu triggers this, that form is the main window, so
-				// the child appears inside it; a window that has one, as on a drop, keeps it.
+				// A window without a parent attaches to whichever form is active at this moment;
+				// a window that has one, as on Open or a drop, keeps it.
 				if(this.MdiParent==null)this.MdiParent=Form.ActiveForm;
 				this.Text=myfile.FullName;
 				try
@@ -511,9 +510,12 @@ namespace notepad
 
 		private void MenuItem7_Click(object sender, System.EventArgs e)
 		{
-			// Assigning an empty string replaces the selection, which deletes it.
-			if(txt_body.SelectedText!="")
-				txt_body.SelectedText="";
+			// Assigning an empty string replaces the selection, which deletes it. With nothing
+			// selected, the character after the caret is selected first, as the Del key does; a
+			// CR LF line break counts as one.
+			if(txt_body.SelectedText=="")
+				txt_body.SelectionLength=string.CompareOrdinal(txt_body.Text,txt_body.SelectionStart,"\r\n",0,2)==0?2:1;
+			txt_body.SelectedText="";
 		}
 
 		private void MenuItem14_Click(object sender, System.EventArgs e)
@@ -534,7 +536,7 @@ namespace notepad
 			{
 
 				txt_body.Font=DLGfont.Font;
-				this.ForeColor=DLGfont.Color;
+				txt_body.ForeColor=DLGfont.Color;
 			}
 		}
 

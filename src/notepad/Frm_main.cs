@@ -1,7 +1,7 @@
 /*
  * Runs the application as an MDI container that creates and hosts Frm_children windows. New makes
  * an empty child parented here and enables the save and window-layout items. Open creates a child
- * that parents itself to the active form once a file is read. Loading the form runs the New
+ * parented here that shows itself once a file is read. Loading the form runs the New
  * handler, so the program starts with one empty child. The Window menu lists open children through
  * MdiList, and the page setup and print dialogs share a single PrintDocument.
  */
@@ -40,6 +40,10 @@ namespace notepad
 		/// to printing.
 		/// </summary>
 		private System.Drawing.Printing.PrintDocument printDocument;
+		/// <summary>
+		/// Offset in the printed text where the next page begins; back to 0 after the last page.
+		/// </summary>
+		private int printstart=0;
 		/// <summary>
 		/// 必需的设计器变量。
 		/// </summary>
@@ -242,11 +246,12 @@ namespace notepad
 			Frm_children frm_child=new Frm_children();
 			// Setting MdiParent before Show makes the child open inside this window's client area.
 			frm_child.MdiParent=this;
-			frm_child.Show();
+			// Enabled before Show, whose activation gives the child its copy of the merged menu.
 			MIF_save.Enabled=true;
 			MIF_saveall.Enabled=true;
 			MIW_draw.Enabled=true;
 			MIW_layer.Enabled=true;
+			frm_child.Show();
 		}
 
 		private void MIF_exit_Click(object sender, System.EventArgs e)
@@ -258,16 +263,19 @@ namespace notepad
 
 		private void MIF_open_Click(object sender, System.EventArgs e)
 		{
-			// The child is neither parented nor shown here; FileRead does both only when a file is
-			// chosen and exists.
+			// The child is parented here but not shown; FileRead shows it only when a file is
+			// chosen and exists, and otherwise it is disposed.
 			Frm_children frm_child=new Frm_children();
+			frm_child.MdiParent=this;
 			frm_child.GetFileRead();
+			if(!frm_child.Visible)frm_child.Dispose();
 		}
 
 		private void Frm_main_MdiChildActivate(object sender, System.EventArgs e)
 		{
 
-			if(this.MdiChildren.Length<2)
+			// No active child is left once the last one has closed.
+			if(this.ActiveMdiChild==null)
 			{
 				MIF_save.Enabled=false;
 				MIF_saveall.Enabled=false;
@@ -307,10 +315,24 @@ namespace notepad
 
 		private void printDocument_PrintPage(object sender, PrintPageEventArgs e)
 		{
-			// Prints the active window's text in its own font, inside the page margins.
+			// Prints the active window's text in its own font, inside the page margins, each page
+			// in whole lines from where the last one ended.
 			Frm_children frm_child=this.ActiveMdiChild as Frm_children;
 			if(frm_child!=null)
-				e.Graphics.DrawString(frm_child.txt_body.Text,frm_child.txt_body.Font,Brushes.Black,e.MarginBounds);
+			{
+				// MarginBounds is in hundredths of an inch. The page is drawn in points, the unit
+				// that mono's printing uses whatever PageUnit says.
+				e.Graphics.PageUnit=GraphicsUnit.Point;
+				RectangleF bounds=new RectangleF(e.MarginBounds.X*0.72f,e.MarginBounds.Y*0.72f,e.MarginBounds.Width*0.72f,e.MarginBounds.Height*0.72f);
+				string text=frm_child.txt_body.Text.Substring(printstart);
+				StringFormat format=new StringFormat(StringFormatFlags.LineLimit);
+				int chars,lines;
+				e.Graphics.MeasureString(text,frm_child.txt_body.Font,bounds.Size,format,out chars,out lines);
+				e.Graphics.DrawString(text,frm_child.txt_body.Font,Brushes.Black,bounds,format);
+				printstart+=chars;
+				e.HasMorePages=chars>0&&printstart<frm_child.txt_body.Text.Length;
+			}
+			if(!e.HasMorePages)printstart=0;
 		}
 
 		private void MIF_pageset_Click(object sender, System.EventArgs e)

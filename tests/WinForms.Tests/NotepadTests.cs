@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
@@ -43,10 +44,14 @@ namespace WinForms.Tests
         static string PathOf(Frm_children child) => child.Text;
 
         [Fact]
-        public void StartsWithOneEmptyChild()
+        public void StartsWithOneEmptyChildThatCanBeSaved()
         {
             Assert.Single(main.MdiChildren);
             Assert.Equal("", ((Frm_children)main.MdiChildren[0]).txt_body.Text);
+            // Under mono the child shows the copy of the merged menu made at its first activation.
+            Menu file = main.MdiChildren[0].MergedMenu.MenuItems[0];
+            Assert.True(file.MenuItems[main.MIF_save.Index].Enabled);
+            Assert.True(file.MenuItems[main.MIF_saveall.Index].Enabled);
         }
 
         [Fact]
@@ -68,20 +73,51 @@ namespace WinForms.Tests
         }
 
         [Fact]
-        public void PrintDrawsTheActiveChildsText()
+        public void PrintDrawsTheActiveChildsTextPageAfterPage()
         {
-            Child(string.Join("\r\n", Enumerable.Repeat("printed text", 20)));
+            // Line i holds i x's, so each printed line is wider than the one before it.
+            Child(string.Join("\r\n", Enumerable.Range(1, 30).Select(i => new string('x', i))));
             PrintDocument document = (PrintDocument)typeof(Frm_main).GetField("printDocument", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
-            Bitmap page = new Bitmap(850, 1100);
-            using (Graphics g = Graphics.FromImage(page))
-            {
-                g.Clear(Color.White);
-                Fixtures.Raise(document, "OnPrintPage", new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null));
-            }
+            // Margins are in hundredths of an inch; on a 72 dpi sheet a pixel is a point, as on mono's printed page.
+            Rectangle margins = new Rectangle(20, 20, 360, 260);
+            RectangleF inside = new RectangleF(margins.X * 0.72f, margins.Y * 0.72f, margins.Width * 0.72f, margins.Height * 0.72f);
 
-            Func<Rectangle, bool> inked = r => Enumerable.Range(r.Left, r.Width).Any(x => Enumerable.Range(r.Top, r.Height).Any(y => page.GetPixel(x, y).GetBrightness() < 0.5f));
-            Assert.True(inked(new Rectangle(100, 100, 200, 100)));
-            Assert.False(inked(new Rectangle(0, 0, 100, 1100)));
+            // Prints one page and adds the width of each line on it, read from the ink.
+            List<int> widths = new List<int>();
+            Func<bool> page = () =>
+            {
+                Bitmap sheet = new Bitmap(400, 300);
+                sheet.SetResolution(72, 72);
+                PrintPageEventArgs args;
+                using (Graphics g = Graphics.FromImage(sheet))
+                {
+                    g.Clear(Color.White);
+                    args = new PrintPageEventArgs(g, margins, new Rectangle(0, 0, 400, 300), null);
+                    Fixtures.Raise(document, "OnPrintPage", args);
+                }
+                bool inkAbove = false;
+                for (int y = 0; y < sheet.Height; y++)
+                {
+                    int right = Enumerable.Range(0, sheet.Width).LastOrDefault(x => sheet.GetPixel(x, y).GetBrightness() < 0.5f);
+                    Assert.True(right == 0 || inside.Contains(right, y));
+                    if (right > 0 && !inkAbove) widths.Add(right);
+                    if (right > 0) widths[widths.Count - 1] = Math.Max(widths[widths.Count - 1], right);
+                    inkAbove = right > 0;
+                }
+                return args.HasMorePages;
+            };
+
+            int pages = 1;
+            while (page() && pages < 10) pages++;
+            Assert.InRange(pages, 2, 9);
+            Assert.Equal(30, widths.Count);
+            Assert.True(widths.Zip(widths.Skip(1), (a, b) => a < b).All(wider => wider));
+
+            // The next Print starts again at the top.
+            List<int> printed = new List<int>(widths);
+            widths.Clear();
+            page();
+            Assert.Equal(printed.Take(widths.Count), widths);
         }
 
         [Fact]
@@ -127,6 +163,14 @@ namespace WinForms.Tests
             child.MenuItem14.PerformClick();
             Assert.Equal(11, box.SelectionLength);
             box.Select(0, 6);
+            child.MenuItem7.PerformClick();
+            Assert.Equal("world", box.Text);
+            box.Text = "ab\r\nworld";
+            box.Select(2, 0);
+            child.MenuItem7.PerformClick();
+            Assert.Equal("abworld", box.Text);
+            box.Select(0, 0);
+            child.MenuItem7.PerformClick();
             child.MenuItem7.PerformClick();
             Assert.Equal("world", box.Text);
 
