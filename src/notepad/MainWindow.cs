@@ -313,6 +313,10 @@ public partial class MainWindow : Window
         editor.TextWrapping = checkBox.IsChecked == true
             ? Avalonia.Media.TextWrapping.Wrap
             : Avalonia.Media.TextWrapping.NoWrap;
+        // A line wraps only where the box can't scroll sideways.
+        ScrollViewer.SetHorizontalScrollBarVisibility(editor, checkBox.IsChecked == true
+            ? Avalonia.Controls.Primitives.ScrollBarVisibility.Disabled
+            : Avalonia.Controls.Primitives.ScrollBarVisibility.Auto);
     }
 
     private void OnUndoClick(object? sender, RoutedEventArgs e)
@@ -369,6 +373,7 @@ public partial class MainWindow : Window
         var text = editor.Text ?? string.Empty;
         editor.Text = text.Insert(selectionStart, timeDate);
         editor.SelectionStart = selectionStart + timeDate.Length;
+        editor.SelectionEnd = selectionStart + timeDate.Length;
     }
 
     private async void OnAboutClick(object? sender, RoutedEventArgs e)

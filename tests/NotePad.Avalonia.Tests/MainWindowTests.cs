@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
@@ -35,18 +36,25 @@ public class MainWindowTests
     {
         var window = new MainWindow(path);
         window.Show();
-        Dispatcher.UIThread.RunJobs();
+        // The file loads in the background; its name in the title shows it has.
+        Pump(() => path == null || window.Title!.StartsWith(Path.GetFileName(path)));
         return (window, window.FindControl<TextBox>("EditorTextBox")!);
     }
 
-    // Runs the UI jobs a while, so that the window's file writes and dialogs go through.
-    static void Pump()
+    // Runs the UI jobs a while, so that the window's file writes and dialogs go through; with a condition, until it holds.
+    static void Pump(Func<bool>? done = null)
     {
-        for (var i = 0; i < 30; i++)
+        for (var i = 0; i < 30 || (done != null && !done() && i < 500); i++)
         {
             Dispatcher.UIThread.RunJobs();
             System.Threading.Thread.Sleep(10);
         }
+    }
+
+    static string Written(string path, string expected)
+    {
+        Pump(() => File.ReadAllText(path) == expected);
+        return File.ReadAllText(path);
     }
 
     static void Click(Window window, string header)
@@ -87,8 +95,13 @@ public class MainWindowTests
         var (window, editor) = Start(path);
         editor.Text = "new";
         Click(window, "_Save");
-        Assert.Equal("new", File.ReadAllText(path));
+        Assert.Equal("new", Written(path, "new"));
         Assert.Equal(Path.GetFileName(path) + " - Notepad", window.Title);
+
+        editor.Text = "by the shortcut";
+        editor.Focus();
+        window.KeyPress(Key.S, RawInputModifiers.Control, PhysicalKey.S, "s");
+        Assert.Equal("by the shortcut", Written(path, "by the shortcut"));
     }
 
     [AvaloniaFact]
@@ -116,7 +129,7 @@ public class MainWindowTests
         Pump();
         Click(window, "E_xit");
         Answer(window, "Yes");
-        Assert.Equal("after", File.ReadAllText(path));
+        Assert.Equal("after", Written(path, "after"));
         Assert.False(window.IsVisible);
 
         (window, editor) = Start(path);
@@ -157,18 +170,22 @@ public class MainWindowTests
         editor.Text = "ab";
         editor.SelectionStart = editor.SelectionEnd = 1;
         Click(window, "Time/_Date");
+        window.KeyTextInput("!");
         Assert.StartsWith("a" + DateTime.Now.ToString("h:mm"), editor.Text);
-        Assert.EndsWith("b", editor.Text);
+        Assert.EndsWith("!b", editor.Text);
     }
 
     [AvaloniaFact]
     public void WordWrapTogglesAndAboutOpens()
     {
         var (window, editor) = Start(null);
+        Assert.Equal(ScrollBarVisibility.Disabled, ScrollViewer.GetHorizontalScrollBarVisibility(editor));
         Click(window, "_Word Wrap");
         Assert.Equal(Avalonia.Media.TextWrapping.NoWrap, editor.TextWrapping);
+        Assert.Equal(ScrollBarVisibility.Auto, ScrollViewer.GetHorizontalScrollBarVisibility(editor));
         Click(window, "_Word Wrap");
         Assert.Equal(Avalonia.Media.TextWrapping.Wrap, editor.TextWrapping);
+        Assert.Equal(ScrollBarVisibility.Disabled, ScrollViewer.GetHorizontalScrollBarVisibility(editor));
 
         Click(window, "_About Notepad");
         Assert.Equal("About Notepad", Dialog(window).Title);
