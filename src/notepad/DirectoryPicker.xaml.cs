@@ -49,8 +49,13 @@ namespace Notepad {
                 
                 MovingFileProgressBar.Visibility = Visibility.Visible;
                 Listing selectedDirectory = (Listing)e.AddedItems[0];
+                // Opened with no note to move, the chosen folder opens in ListAllNotes, root with no keys
+                if (this.FileName == null) {
+                    NavigationService.Navigate(new Uri(selectedDirectory.FilePath.Equals("") ? "/ViewingFoldersXaml/ListAllNotes.xaml"
+                        : string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", selectedDirectory.FileName, selectedDirectory.FilePath.Replace('/', '\\')), UriKind.Relative));
+                }
                 // Do the actual moving here, check for failures
-                if (TryMoveFile(selectedDirectory.FilePath)) {
+                else if (TryMoveFile(selectedDirectory.FilePath)) {
                     // Navigate to root folder upon success
                     NavigationService.Navigate(new Uri("/ViewingFoldersXaml/ListAllNotes.xaml", UriKind.Relative));
                 }

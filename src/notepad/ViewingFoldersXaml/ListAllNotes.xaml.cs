@@ -52,7 +52,9 @@ namespace Notepad
             {
                 CheckQueryStrings(); //assigns CurrentFilePath and CurrentDirectory, the primary two variables used when rendering the page. Are populated from querystring.
                 bool allowBackKey;
-                if (IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("BackKeyUpDirectorySetting", out allowBackKey) && allowBackKey == false)
+                bool showBackDirectory;
+                if (IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("BackKeyUpDirectorySetting", out allowBackKey) && allowBackKey == false
+                    && IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("DisplayBackDirectorySetting", out showBackDirectory) && showBackDirectory == true)
                 {
                     if (!CurrentDirectory.Equals("root") && !CurrentDirectory.Equals("trash"))
                         ListItemCollection.Add(new Listing("..", "directory", ""));
@@ -64,7 +66,10 @@ namespace Notepad
             }
 
             bool backKeyUp;
-            if (IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("BackKeyUpDirectorySetting", out backKeyUp) && backKeyUp == true)
+            bool displayBackDirectory;
+            //coming back from Settings, the back directory goes if either setting now hides it
+            if ((IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("BackKeyUpDirectorySetting", out backKeyUp) && backKeyUp == true)
+                || (IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("DisplayBackDirectorySetting", out displayBackDirectory) && displayBackDirectory == false))
             {
                 if (!CurrentDirectory.Equals("root") && !CurrentDirectory.Equals("trash") && ListItemCollection.Count > 0 && ListItemCollection[0].FileName.Equals(".."))
                     ListItemCollection.RemoveAt(0);
@@ -168,7 +173,9 @@ namespace Notepad
             }
 
             bool backKeyUp;
-            if (IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("BackKeyUpDirectorySetting", out backKeyUp) && backKeyUp == false)
+            bool displayBackDirectory;
+            if (IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("BackKeyUpDirectorySetting", out backKeyUp) && backKeyUp == false
+                && IsolatedStorageSettings.ApplicationSettings.TryGetValue<bool>("DisplayBackDirectorySetting", out displayBackDirectory) && displayBackDirectory == true)
             {
                 if (!CurrentDirectory.Equals("root") && !CurrentDirectory.Equals("trash"))
                 {
