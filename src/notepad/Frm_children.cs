@@ -379,9 +379,6 @@ namespace notepad
 		{
 			if(myfile.Exists)
 			{
-				// A window without a parent attaches to whichever form is active at this moment;
-				// a window that has one, as on Open or a drop, keeps it.
-				if(this.MdiParent==null)this.MdiParent=Form.ActiveForm;
 				this.Text=myfile.FullName;
 				try
 				{
