@@ -388,12 +388,13 @@ namespace notepad
 					// Encoding.Default is the system's ANSI code page, the same one FileWrite
 					// uses, so saved text reads back the same way.
 					StreamReader fr=new StreamReader(f,System.Text.Encoding.Default); 
-					// An empty file skips the read, leaving the text box and initstr as they were.
+					// An empty file empties the text box.
 					if(f.Length>0)
 					{
 						txt_body.Text=fr.ReadToEnd();
 						initstr=txt_body.Text;
 					}
+					else txt_body.Text=initstr="";
 					fr.Close();
 					f.Close();
 
@@ -456,10 +457,12 @@ namespace notepad
 			if(txt_body.Text.ToString()!=initstr)
 			{
 			
-				String m=MessageBox.Show(this.Text+" 文件内容已更改，是否保存？","提醒",System.Windows.Forms.MessageBoxButtons.YesNoCancel,System.Windows.Forms.MessageBoxIcon.None,System.Windows.Forms.MessageBoxDefaultButton.Button1,System.Windows.Forms.MessageBoxOptions.ServiceNotification).ToString();
-				// Yes saves through GetFileSave, and Cancel sets e.Cancel to keep the window open.
-				// No lets the window close with the changes discarded.
+				String m=MessageBox.Show(this,this.Text+" 文件内容已更改，是否保存？","提醒",System.Windows.Forms.MessageBoxButtons.YesNoCancel,System.Windows.Forms.MessageBoxIcon.None,System.Windows.Forms.MessageBoxDefaultButton.Button1).ToString();
+				// Yes saves through GetFileSave, and Cancel sets e.Cancel to keep the window open, as
+				// does a save that was cancelled or failed. No lets the window close with the changes
+				// discarded.
 				if(m==DialogResult.Yes.ToString())this.GetFileSave();
+				if(m==DialogResult.Yes.ToString()&&txt_body.Text.ToString()!=initstr)e.Cancel=true;
 				if(m==DialogResult.Cancel.ToString())e.Cancel=true;
 			}
 		}

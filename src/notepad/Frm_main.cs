@@ -341,6 +341,7 @@ namespace notepad
 			setpageset.Document=this.printDocument;
 			// The dialog writes the user's choices into printDocument's default page settings.
 			setpageset.ShowDialog();
+			setpageset.Dispose();
 		}
 
 		private void MIF_pageprint_Click(object sender, System.EventArgs e)
@@ -364,6 +365,7 @@ namespace notepad
 
 			}
 
+			printdlg.Dispose();
 		}
 
 		private void Frm_children_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)

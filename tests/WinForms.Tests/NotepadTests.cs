@@ -73,6 +73,31 @@ namespace WinForms.Tests
         }
 
         [Fact]
+        public void ClosingWithAFailedSaveKeepsTheWindow()
+        {
+            Frm_children child = Child("saved");
+            child.txt_body.Text = "changed";
+            // A folder where the file was makes the save fail.
+            File.Delete(PathOf(child));
+            Directory.CreateDirectory(PathOf(child));
+
+            // Answers Yes to the save prompt, then OK to the error.
+            Timer answer = new Timer { Interval = 100 };
+            answer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                    foreach (Button button in box.Controls.OfType<Button>().Where(b => b.Text.Contains("Yes") || b.Text.Contains("OK")))
+                        button.PerformClick();
+            };
+            answer.Start();
+            child.Close();
+            answer.Stop();
+
+            Assert.Contains(child, main.MdiChildren);
+            Assert.Equal("changed", child.txt_body.Text);
+        }
+
+        [Fact]
         public void PrintDrawsTheActiveChildsTextPageAfterPage()
         {
             // Line i holds i x's, so each printed line is wider than the one before it.
