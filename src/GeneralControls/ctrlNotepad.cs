@@ -80,6 +80,11 @@ namespace GeneralControls
 
         private void RtEdit_SelectionChanged(object sender, EventArgs e)
         {
+            /* the colouring moves the selection character by character */
+            if (mSkipTextChangedEvent)
+            {
+                return;
+            }
             KeyUp?.Invoke(this, new KeyEventArgs(Keys.ControlKey));
         }
 
@@ -406,6 +411,8 @@ namespace GeneralControls
             /* tack together and set */
             moveel.Multiply(rotel);
             g.Transform = moveel;
+            moveel.Dispose();
+            rotel.Dispose();
 
             /* compute spot to draw at */
             Point textloc = new Point((int)(-0.5 * size.Width), (int)(-0.5 * size.Height));
@@ -460,10 +467,13 @@ namespace GeneralControls
                 default:
                     break;
             }
-            g.DrawString(str, fnt, new SolidBrush(c), textloc);
+            using (SolidBrush brush = new SolidBrush(c))
+            {
+                g.DrawString(str, fnt, brush, textloc);
+            }
 
             /* restore our identity matrix */
-            g.Transform = new Matrix();
+            g.ResetTransform();
         }
         public static bool IsOnPoint(Point pnt, Point mousepos, Int32 tol)
         {
