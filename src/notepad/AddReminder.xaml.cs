@@ -52,7 +52,7 @@ namespace Notepad
             NoteReminder.Title = FileName;
             NoteReminder.BeginTime = BeginTime;
             NoteReminder.NavigationUri = new Uri(String.Format("/NoteEditor.xaml?filename={0}&filepath={1}&parentdirectory={2}",
-                FileName, NoteParentFilePath, NoteParentDirectory), UriKind.Relative);
+                Uri.EscapeDataString(FileName), Uri.EscapeDataString(NoteParentFilePath), Uri.EscapeDataString(NoteParentDirectory)), UriKind.Relative);
 
             ScheduledActionService.Add(NoteReminder);
             NavigationService.GoBack();

@@ -63,7 +63,7 @@ namespace Notepad
             if (isolatedStore.Contains(Key))
             {
                 // If the value has changed
-                if (isolatedStore[Key] != value)
+                if (!isolatedStore[Key].Equals(value))
                 {
                     // Store the new value
                     isolatedStore[Key] = value;

@@ -85,7 +85,7 @@ namespace Notepad {
         }
 
         private void Cancel_Click(object sender, System.EventArgs e) {
-            string BackTo = string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}", this._filepath, this._directory);
+            string BackTo = string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}", System.Uri.EscapeDataString(this._filepath), System.Uri.EscapeDataString(this._directory));
             NavigationService.Navigate(new System.Uri(BackTo, System.UriKind.Relative));
         }
 

@@ -52,7 +52,7 @@ namespace Notepad {
                 // Opened with no note to move, the chosen folder opens in ListAllNotes, root with no keys
                 if (this.FileName == null) {
                     NavigationService.Navigate(new Uri(selectedDirectory.FilePath.Equals("") ? "/ViewingFoldersXaml/ListAllNotes.xaml"
-                        : string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", selectedDirectory.FileName, selectedDirectory.FilePath.Replace('/', '\\')), UriKind.Relative));
+                        : string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", Uri.EscapeDataString(selectedDirectory.FileName), Uri.EscapeDataString(selectedDirectory.FilePath.Replace('/', '\\'))), UriKind.Relative));
                 }
                 // Do the actual moving here, check for failures
                 else if (TryMoveFile(selectedDirectory.FilePath)) {
@@ -85,7 +85,7 @@ namespace Notepad {
                         // Delete the previously pinned app bar tile
                         myIsolatedStorage.DeleteFile(this.FilePath);
                         string OldPartialNavigationUri = this.FilePath.Substring(0, this.FilePath.Length - this.FileName.Length - 1);
-                        string partialNavUri = string.Format("/NoteEditor.xaml?filename={0}&filepath={1}&parentdirectory=", this.FileName, OldPartialNavigationUri);
+                        string partialNavUri = string.Format("/NoteEditor.xaml?filename={0}&filepath={1}&parentdirectory=", Uri.EscapeDataString(this.FileName), Uri.EscapeDataString(OldPartialNavigationUri));
                         ShellTile tileToDelete = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(partialNavUri));
                         if (tileToDelete != null) {
                             tileToDelete.Delete();

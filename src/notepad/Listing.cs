@@ -143,15 +143,15 @@ namespace Notepad {
         public string BuildUri(string CurrentDirectory, string FilePath) {
             if (this.ListingType.Equals("document")) {
                 return string.Format("/NoteEditor.xaml?filename={0}&filepath={1}&parentdirectory={2}",
-                    this.FileName,
-                    FilePath,
-                    CurrentDirectory);
+                    Uri.EscapeDataString(this.FileName),
+                    Uri.EscapeDataString(FilePath),
+                    Uri.EscapeDataString(CurrentDirectory));
             }
             else
             {
                 return string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}",
-                    Path.Combine(FilePath, this.DisplayName),
-                    this.DisplayName);
+                    Uri.EscapeDataString(Path.Combine(FilePath, this.DisplayName)),
+                    Uri.EscapeDataString(this.DisplayName));
             }
         }
     }

@@ -127,16 +127,13 @@ namespace Notepad
             {
                 try
                 {
-                    IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
-
                     // FileMode.Create truncates an existing file, so the whole current text
                     // replaces the old contents.
-                    StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(Path.Combine(NoteParentFilePath, FileName), FileMode.Create, FileAccess.Write, isf));
-
-                    sw.Write(NewNoteTextBox.Text);
-
-                    sw.Close();
-                    isf.Dispose();
+                    using (IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication())
+                    using (StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(Path.Combine(NoteParentFilePath, FileName), FileMode.Create, FileAccess.Write, isf)))
+                    {
+                        sw.Write(NewNoteTextBox.Text);
+                    }
 
                     Params.Add(new KeyValuePair<string, string>("filepath", NoteParentFilePath));
                     Params.Add(new KeyValuePair<string, string>("directory", NoteParentDirectory));
@@ -205,9 +202,10 @@ namespace Notepad
                         using (IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication())
                         {
                             // -- Isolated Storage File Creation --
-                            StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(Path.Combine (NoteParentFilePath, FileName), FileMode.Create, FileAccess.Write, isf));
-                            sw.Write(NewNoteTextBox.Text);
-                            sw.Close();
+                            using (StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(Path.Combine (NoteParentFilePath, FileName), FileMode.Create, FileAccess.Write, isf)))
+                            {
+                                sw.Write(NewNoteTextBox.Text);
+                            }
 
                             MessageBox.Show("文件已保存在 " + NoteParentFilePath + " as " + this.FileName + ". 稍后它可以重命名。", "文件已保存成功", MessageBoxButton.OK);
 
@@ -237,9 +235,10 @@ namespace Notepad
                             // opened, so this path never recreates it.
                             if (isf.FileExists(Path.Combine(NoteParentFilePath, FileName)))
                             {
-                                StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(Path.Combine (NoteParentFilePath, FileName), FileMode.Create, FileAccess.Write, isf));
-                                sw.Write(NewNoteTextBox.Text);
-                                sw.Close();
+                                using (StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(Path.Combine (NoteParentFilePath, FileName), FileMode.Create, FileAccess.Write, isf)))
+                                {
+                                    sw.Write(NewNoteTextBox.Text);
+                                }
 
                                 MessageBox.Show("此文件已成功保存。", "保存成功", MessageBoxButton.OK);
                                 TextEdited = false;
@@ -247,6 +246,7 @@ namespace Notepad
                             else
                             {
                                 MessageBox.Show("The file could not be found. Please retry or use the full save feature.", "Error saving file", MessageBoxButton.OK);
+                                return;
                             }
                         }
                     }
@@ -256,6 +256,11 @@ namespace Notepad
                         return;
                     }
                 }
+            }
+            else
+            {
+                // An empty note that was not saved stays edited.
+                return;
             }
             TextEdited = false;
         }
@@ -308,13 +313,16 @@ namespace Notepad
 
                 if (Confirmation == MessageBoxResult.OK)
                 {
+                    // SaveAs_Click navigates on: to the title page for a new note, to this folder's
+                    // list for an edited one. On failure the page stays open.
                     SaveAs_Click(sender, e);
+                    return;
                 }
             }
 
             // Opens the list for the note's own folder, passing the same path and folder the page
             // was working in.
-            NavigationService.Navigate(new Uri(String.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}", NoteParentFilePath, NoteParentDirectory), UriKind.Relative));
+            NavigationService.Navigate(new Uri(String.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}", Uri.EscapeDataString(NoteParentFilePath), Uri.EscapeDataString(NoteParentDirectory)), UriKind.Relative));
         }
 
         void SettingsMenuItem_Click_Animation(object sender, EventArgs e)
@@ -647,7 +655,7 @@ namespace Notepad
         /// <summary>
         /// Builds "path?key=value&amp;..." and trims the last character. One pair gives
         /// "/AddReminder.xaml?filename=a.txt", and an empty list trims the "?" back to the bare
-        /// path. Values are appended without escaping.
+        /// path. Values are escaped, so a name holding '&amp;', '#' or '=' reaches the page whole.
         /// </summary>
         private void NavigateTo(string path, List<KeyValuePair<string, string>> parameters)
         {
@@ -655,7 +663,7 @@ namespace Notepad
 
             foreach (var p in parameters)
             {
-                navigation = navigation + p.Key + "=" + p.Value + "&";
+                navigation = navigation + p.Key + "=" + Uri.EscapeDataString(p.Value) + "&";
             }
             navigation = navigation.Substring(0, navigation.Length - 1);
 

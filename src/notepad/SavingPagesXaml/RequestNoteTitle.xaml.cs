@@ -83,7 +83,7 @@ namespace Notepad
         void ApplicationBarSaveButton_Click(object sender, EventArgs e)
         {
             //Navigate back to ListAllNotes, as all save/navigation logic is handled in OnNavigatedTo event.
-            NavigationService.Navigate(new Uri(string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", FileParentDirectory, FilePath), UriKind.Relative));
+            NavigationService.Navigate(new Uri(string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", Uri.EscapeDataString(FileParentDirectory), Uri.EscapeDataString(FilePath)), UriKind.Relative));
         }
 
         bool FileNameIsValid(string NewFileName) //Causes Save to fail if filename incopmatible.
@@ -150,9 +150,9 @@ namespace Notepad
         {
             //Go back to ListAllNotes or NoteEditor, as appropriate.
             if (PageMode.Equals("new"))
-                NavigationService.Navigate(new Uri(string.Format("/NoteEditor.xaml?filepath={0}&directory={1}", FilePath, FileParentDirectory), UriKind.Relative));
+                NavigationService.Navigate(new Uri(string.Format("/NoteEditor.xaml?filepath={0}&directory={1}", Uri.EscapeDataString(FilePath), Uri.EscapeDataString(FileParentDirectory)), UriKind.Relative));
             else if (PageMode.Equals("rename"))
-                NavigationService.Navigate(new Uri(string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}", FilePath, FileParentDirectory), UriKind.Relative));
+                NavigationService.Navigate(new Uri(string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}", Uri.EscapeDataString(FilePath), Uri.EscapeDataString(FileParentDirectory)), UriKind.Relative));
         }
 
         private void FileNameTextBox_GotFocus(object sender, RoutedEventArgs e)
@@ -161,7 +161,7 @@ namespace Notepad
 
             if (tBox.Text.ToLower().TrimEnd().EndsWith(".txt"))
             {
-                FileNameTextBox.Select(0, FileNameTextBox.Text.Length - 4);
+                FileNameTextBox.Select(0, FileNameTextBox.Text.TrimEnd().Length - 4);
             }
             else
             {

@@ -51,8 +51,8 @@ namespace Notepad.ViewingFoldersXaml {
                 string newDirectoryPath = Path.Combine(CurrentFilePath, NewDirectoryName);
                 myIsolatedStorage.CreateDirectory(newDirectoryPath);
                 string AddNewItemUri = string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}",
-                    CurrentDirectory,
-                    CurrentFilePath);
+                    Uri.EscapeDataString(CurrentDirectory),
+                    Uri.EscapeDataString(CurrentFilePath));
                 NavigationService.Navigate(new Uri(AddNewItemUri, UriKind.Relative));
             }
         }
@@ -89,8 +89,8 @@ namespace Notepad.ViewingFoldersXaml {
 
         private void CancelButton_Click(object sender, EventArgs e) {
             string CancelUri = string.Format("/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", 
-                CurrentDirectory,
-                CurrentFilePath);
+                Uri.EscapeDataString(CurrentDirectory),
+                Uri.EscapeDataString(CurrentFilePath));
             NavigationService.Navigate(new Uri(CancelUri, UriKind.Relative));
         }
 

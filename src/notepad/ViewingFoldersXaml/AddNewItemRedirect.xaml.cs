@@ -99,18 +99,18 @@ namespace Notepad.ViewingFoldersXaml
             if(item.Tag.Equals("directory"))
             {
                 //go to the directory page:
-                NavigationService.Navigate(new Uri(String.Format("/ViewingFoldersXaml/AddNewDirectory.xaml?filepath={0}&directory={1}&type={2}",CurrentFilePath,CurrentDirectory,item.Tag),UriKind.Relative));
+                NavigationService.Navigate(new Uri(String.Format("/ViewingFoldersXaml/AddNewDirectory.xaml?filepath={0}&directory={1}&type={2}",Uri.EscapeDataString(CurrentFilePath),Uri.EscapeDataString(CurrentDirectory),item.Tag),UriKind.Relative));
             }
             else
             {
-                NavigationService.Navigate(new Uri(String.Format("/NoteEditor.xaml?path={0}&directory={1}", CurrentFilePath, CurrentDirectory), UriKind.Relative));
+                NavigationService.Navigate(new Uri(String.Format("/NoteEditor.xaml?path={0}&directory={1}", Uri.EscapeDataString(CurrentFilePath), Uri.EscapeDataString(CurrentDirectory)), UriKind.Relative));
             }
         }
                
         private void ApplicationBarCancelButton_Click(object sender, EventArgs e)
         {
             
-            NavigationService.Navigate(new Uri(String.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}",CurrentFilePath,CurrentDirectory), UriKind.Relative));
+            NavigationService.Navigate(new Uri(String.Format("/ViewingFoldersXaml/ListAllNotes.xaml?filepath={0}&directory={1}",Uri.EscapeDataString(CurrentFilePath),Uri.EscapeDataString(CurrentDirectory)), UriKind.Relative));
         }
 
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)

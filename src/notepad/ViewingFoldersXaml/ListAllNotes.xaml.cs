@@ -267,7 +267,7 @@ namespace Notepad
             }
             newFilePath = newPath.ToString();
             NavigationService.Navigate(new Uri(String.Format(
-                "/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}&direction=back", newDirectory, newFilePath), UriKind.Relative));
+                "/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}&direction=back", Uri.EscapeDataString(newDirectory), Uri.EscapeDataString(newFilePath)), UriKind.Relative));
 
         }
 
@@ -279,7 +279,7 @@ namespace Notepad
         {
             //need to adjust the file path as current url is based on where I want to add a new item, not my current location within the app.
             NavigationService.Navigate(new Uri(String.Format("/ViewingFoldersXaml/AddNewItemRedirect.xaml?filepath={0}&directory={1}",
-                CurrentFilePath, CurrentDirectory), UriKind.Relative));
+                Uri.EscapeDataString(CurrentFilePath), Uri.EscapeDataString(CurrentDirectory)), UriKind.Relative));
         }
 
 
@@ -297,7 +297,7 @@ namespace Notepad
         }
         private void ApplicationBarMenuItem_Click_1(object sender, EventArgs e)
         {
-            string url = String.Format("/BackupAllNotes.xaml?filepath={0}&directory={1}", CurrentFilePath, CurrentDirectory);
+            string url = String.Format("/BackupAllNotes.xaml?filepath={0}&directory={1}", Uri.EscapeDataString(CurrentFilePath), Uri.EscapeDataString(CurrentDirectory));
 
             NavigationService.Navigate(new Uri(url, UriKind.Relative));
         }
@@ -349,6 +349,7 @@ namespace Notepad
                 catch
                 {
                     MessageBox.Show("That directory has to be empty before you delete it. Please delete all documents and directories inside it and try again.", "Oops!", MessageBoxButton.OK);
+                    return;
                 }
             }
             else if (myListItem.ListingType.Equals("document"))
@@ -377,6 +378,7 @@ namespace Notepad
                     catch
                     {
                         MessageBox.Show("The delete operation was unsuccessful. Please navigate back to this page and try again.", "Operation unsuccessful", MessageBoxButton.OK);
+                        return;
                     }
                 }
                 else
@@ -386,6 +388,11 @@ namespace Notepad
                         return;
                     }
                     MoveToTrash(myListItem, activeItem);
+                    // MoveToTrash collapses the item only once the note is in the trash.
+                    if (activeItem.Visibility != System.Windows.Visibility.Collapsed)
+                    {
+                        return;
+                    }
                     string navUri = myListItem.BuildUri(CurrentDirectory, CurrentFilePath);
                     ShellTile ExistingTile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(navUri));
                     if (ExistingTile != null)
@@ -422,6 +429,11 @@ namespace Notepad
             {
                 bool readSucceeded = false;
                 bool writeSucceeded = false;
+
+                if (!MoveAllowed(userStore, destinationPath))
+                {
+                    return false;
+                }
 
                 using (StreamReader reader = new StreamReader(new IsolatedStorageFileStream(originalPath, FileMode.Open, userStore)))
                 {
@@ -464,7 +476,7 @@ namespace Notepad
             as ListBoxItem;
             Listing myListItem = (Listing)activeItem.Content;
 
-            NavigationService.Navigate(new Uri(String.Format("/SavingPagesXaml/RequestNoteTitle.xaml?filename={0}&filepath={1}&directory={2}", myListItem.FileName, CurrentFilePath, CurrentDirectory), UriKind.Relative));
+            NavigationService.Navigate(new Uri(String.Format("/SavingPagesXaml/RequestNoteTitle.xaml?filename={0}&filepath={1}&directory={2}", Uri.EscapeDataString(myListItem.FileName), Uri.EscapeDataString(CurrentFilePath), Uri.EscapeDataString(CurrentDirectory)), UriKind.Relative));
         }
 
         private void MenuItem_Pin_Click(object sender, RoutedEventArgs e)
@@ -545,7 +557,7 @@ namespace Notepad
             as ListBoxItem;
             Listing myListItem = (Listing)activeItem.Content;
 
-            NavigationService.Navigate(new Uri(String.Format("/DirectoryPicker.xaml?filename={0}&filepath={1}", myListItem.FileName, CurrentFilePath), UriKind.Relative));
+            NavigationService.Navigate(new Uri(String.Format("/DirectoryPicker.xaml?filename={0}&filepath={1}", Uri.EscapeDataString(myListItem.FileName), Uri.EscapeDataString(CurrentFilePath)), UriKind.Relative));
         }
         #endregion
         #region Listbox Event Handling
@@ -564,6 +576,7 @@ namespace Notepad
             }
             catch (InvalidOperationException)
             {
+                ItemSelect_HighlightSelectedItem_Storyboard.Completed -= new EventHandler(myDirectoriesListBox_SelectionChanged);
                 myDirectoriesListBox.SelectedIndex = -1;
             }
         }
@@ -589,12 +602,12 @@ namespace Notepad
                 if (mySelectedListing.ListingType.Equals("document") && fileDirectoryContainer.FileExists(Path.Combine(CurrentFilePath, mySelectedListing.FileName)))
                 {
                     NavigationService.Navigate(new Uri(String.Format("/NoteEditor.xaml?filename={0}&filepath={1}&parentdirectory={2}",
-                    mySelectedListing.FileName, CurrentFilePath, CurrentDirectory), UriKind.Relative));
+                    Uri.EscapeDataString(mySelectedListing.FileName), Uri.EscapeDataString(CurrentFilePath), Uri.EscapeDataString(CurrentDirectory)), UriKind.Relative));
                 }
                 else if (mySelectedListing.ListingType.Equals("directory") && fileDirectoryContainer.DirectoryExists(Path.Combine(CurrentFilePath, mySelectedListing.FileName)))
                 {
                     NavigationService.Navigate(new Uri(String.Format(
-                    "/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", mySelectedListing.FileName, Path.Combine(CurrentFilePath, mySelectedListing.FileName)), UriKind.Relative));
+                    "/ViewingFoldersXaml/ListAllNotes.xaml?directory={0}&filepath={1}", Uri.EscapeDataString(mySelectedListing.FileName), Uri.EscapeDataString(Path.Combine(CurrentFilePath, mySelectedListing.FileName))), UriKind.Relative));
                 }
             }
             myDirectoriesListBox.SelectedIndex = -1; //precondition: myDirectoriesListBox.SelectedIndex != -1
