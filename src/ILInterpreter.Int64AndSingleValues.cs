@@ -38,7 +38,7 @@ public partial class ILInterpreter {
         }
 
         public static StackValue ShiftRight(StackValue left, StackValue right, bool isUnsigned) {
-            int shift = right.ToInt322() & 63;
+            int shift = right.ToInt32() & 63;
             if (isUnsigned) {
                 return new Int64Value((long)(left.ToUInt64() >> shift));
             }
@@ -131,7 +131,7 @@ public partial class ILInterpreter {
             return new IntPtr(value);
         }
 
-        public override unsafe void* ToPointer2() {
+        public override unsafe void* ToPointer() {
             nint pointer = ToNativeInt();
             return ((IntPtr)pointer).ToPointer();
         }
@@ -232,7 +232,7 @@ public partial class ILInterpreter {
     private sealed partial class SingleValue : AccessorBase {
         private float floatValue;
 
-        public override int ToInt322() {
+        public override int ToInt32() {
             return (int)floatValue;
         }
 

@@ -5,9 +5,9 @@ public partial class ILInterpreter
 {
     private sealed partial class SByteValue : StackValue
     {
-        public override void Store(object e)
+        public override void Store(object value)
         {
-            sbyteValue = Convert.ToSByte(e);
+            sbyteValue = Convert.ToSByte(value);
         }
 
         public override sbyte ToSByte()
@@ -17,7 +17,7 @@ public partial class ILInterpreter
 
         public override AccessorBase AsNumeric()
         {
-            var result = ToInt322();
+            var result = ToInt32();
             return new Int32Value(result);
         }
 
@@ -37,7 +37,7 @@ public partial class ILInterpreter
             return sbyteValue;
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             return sbyteValue;
         }
@@ -64,9 +64,9 @@ public partial class ILInterpreter
             return (byte)value;
         }
 
-        public override void Store(object e)
+        public override void Store(object value)
         {
-            var result = Convert.ToUInt32(e);
+            var result = Convert.ToUInt32(value);
             uintValue = result;
         }
 
@@ -76,7 +76,7 @@ public partial class ILInterpreter
             return (sbyte)value;
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             return (int)uintValue;
         }
@@ -113,7 +113,7 @@ public partial class ILInterpreter
 
         public override AccessorBase AsNumeric()
         {
-            var result = ToInt322();
+            var result = ToInt32();
             return new Int32Value(result);
         }
     }
@@ -138,9 +138,9 @@ public partial class ILInterpreter
             return (uint)ulongValue;
         }
 
-        public override void Store(object e)
+        public override void Store(object value)
         {
-            ulongValue = Convert.ToUInt64(e);
+            ulongValue = Convert.ToUInt64(value);
         }
 
         public override long ToInt64()
@@ -153,7 +153,7 @@ public partial class ILInterpreter
             return new UInt64Value(ulongValue);
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             return (int)ulongValue;
         }
@@ -212,9 +212,9 @@ public partial class ILInterpreter
             return TypeCode.Object;
         }
 
-        public override void Store(object e)
+        public override void Store(object value)
         {
-            objectValue = e;
+            objectValue = value;
         }
 
         public override bool ToBoolean()
@@ -244,22 +244,22 @@ public partial class ILInterpreter
         }
     }
 
-    private sealed partial class BitwiseOps : AccessorBase
+    private sealed partial class PointerValue : AccessorBase
     {
         private Type valueType;
         private StackValue innerValue;
         private object rawObject;
 
-        public override void Store(object e)
+        public override void Store(object value)
         {
-            rawObject = e;
-            var result = FromObject(e);
+            rawObject = value;
+            var result = FromObject(value);
             innerValue = result;
         }
 
         public static unsafe StackValue Add(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
         {
-            var pointer = left is BitwiseOps ? (BitwiseOps)left : (BitwiseOps)right;
+            var pointer = left is PointerValue ? (PointerValue)left : (PointerValue)right;
             IntPtr address;
             if (pointer.GetTypeCode() == TypeCode.UInt32)
             {
@@ -272,8 +272,8 @@ public partial class ILInterpreter
                 }
                 else
                 {
-                    var first = left.ToInt322();
-                    var second = right.ToInt322();
+                    var first = left.ToInt32();
+                    var second = right.ToInt32();
                     sum = checkOverflow ? checked(first + second) : first + second;
                 }
 
@@ -295,7 +295,7 @@ public partial class ILInterpreter
             }
 
             object item = Pointer.Box(address.ToPointer(), pointer.GetSystemType());
-            return new BitwiseOps(item, pointer.GetSystemType());
+            return new PointerValue(item, pointer.GetSystemType());
         }
 
         public override IntPtr ToNativeInt()
@@ -317,10 +317,10 @@ public partial class ILInterpreter
         {
             var item = rawObject;
             var type = valueType;
-            return new BitwiseOps(item, type);
+            return new PointerValue(item, type);
         }
 
-        public override unsafe void* ToPointer2()
+        public override unsafe void* ToPointer()
         {
             return Pointer.Unbox(rawObject);
         }
@@ -352,7 +352,7 @@ public partial class ILInterpreter
 
         public static unsafe StackValue Subtract(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
         {
-            var pointer = left is BitwiseOps ? (BitwiseOps)left : (BitwiseOps)right;
+            var pointer = left is PointerValue ? (PointerValue)left : (PointerValue)right;
             IntPtr address;
             if (pointer.GetTypeCode() == TypeCode.UInt32)
             {
@@ -365,8 +365,8 @@ public partial class ILInterpreter
                 }
                 else
                 {
-                    var first = left.ToInt322();
-                    var second = right.ToInt322();
+                    var first = left.ToInt32();
+                    var second = right.ToInt32();
                     difference = checkOverflow ? checked(first - second) : first - second;
                 }
 
@@ -388,7 +388,7 @@ public partial class ILInterpreter
             }
 
             object item = Pointer.Box(address.ToPointer(), pointer.GetSystemType());
-            return new BitwiseOps(item, pointer.GetSystemType());
+            return new PointerValue(item, pointer.GetSystemType());
         }
 
         public override uint ToUInt32()
@@ -406,9 +406,9 @@ public partial class ILInterpreter
             return innerValue.ToByte();
         }
 
-        public override object ConvertTo(Type type, bool v)
+        public override object ConvertTo(Type targetType, bool isUnsigned)
         {
-            return innerValue.ConvertTo(type, v);
+            return innerValue.ConvertTo(targetType, isUnsigned);
         }
 
         public override short ToInt16()
@@ -436,9 +436,9 @@ public partial class ILInterpreter
             return innerValue.ToSingle();
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
-            return innerValue.ToInt322();
+            return innerValue.ToInt32();
         }
 
         public override Type GetSystemType()
@@ -458,13 +458,13 @@ public partial class ILInterpreter
 
         public static StackValue Compare(StackValue left, StackValue right, bool isUnsigned)
         {
-            var pointer = left is BitwiseOps ? (BitwiseOps)left : (BitwiseOps)right;
+            var pointer = left is PointerValue ? (PointerValue)left : (PointerValue)right;
             int order;
             if (pointer.GetTypeCode() == TypeCode.UInt32)
             {
                 order = isUnsigned
                     ? left.ToUInt32().CompareTo(right.ToUInt32())
-                    : left.ToInt322().CompareTo(right.ToInt322());
+                    : left.ToInt32().CompareTo(right.ToInt32());
             }
             else
             {
