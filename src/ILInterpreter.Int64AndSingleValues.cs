@@ -132,8 +132,7 @@ public partial class ILInterpreter {
         }
 
         public override unsafe void* ToPointer() {
-            nint pointer = ToNativeInt();
-            return ((IntPtr)pointer).ToPointer();
+            return ToNativeInt().ToPointer();
         }
 
         public static StackValue Compare(StackValue left, StackValue right, bool isUnsigned) {

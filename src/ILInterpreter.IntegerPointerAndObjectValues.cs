@@ -17,8 +17,7 @@ public partial class ILInterpreter
 
         public override AccessorBase AsNumeric()
         {
-            var result = ToInt32();
-            return new Int32Value(result);
+            return new Int32Value(ToInt32());
         }
 
         public override object Load()
@@ -28,8 +27,7 @@ public partial class ILInterpreter
 
         public override ushort ToUInt16()
         {
-            var value = sbyteValue;
-            return (ushort)value;
+            return (ushort)sbyteValue;
         }
 
         public override short ToInt16()
@@ -44,8 +42,7 @@ public partial class ILInterpreter
 
         public override StackValue Duplicate()
         {
-            var value = sbyteValue;
-            return new SByteValue(value);
+            return new SByteValue(sbyteValue);
         }
 
         public override uint ToUInt32()
@@ -60,20 +57,17 @@ public partial class ILInterpreter
 
         public override byte ToByte()
         {
-            var value = uintValue;
-            return (byte)value;
+            return (byte)uintValue;
         }
 
         public override void Store(object value)
         {
-            var result = Convert.ToUInt32(value);
-            uintValue = result;
+            uintValue = Convert.ToUInt32(value);
         }
 
         public override sbyte ToSByte()
         {
-            var value = uintValue;
-            return (sbyte)value;
+            return (sbyte)uintValue;
         }
 
         public override int ToInt32()
@@ -113,8 +107,7 @@ public partial class ILInterpreter
 
         public override AccessorBase AsNumeric()
         {
-            var result = ToInt32();
-            return new Int32Value(result);
+            return new Int32Value(ToInt32());
         }
     }
 
@@ -129,8 +122,7 @@ public partial class ILInterpreter
 
         public override object Load()
         {
-            var value = ulongValue;
-            return value;
+            return ulongValue;
         }
 
         public override uint ToUInt32()
@@ -160,20 +152,17 @@ public partial class ILInterpreter
 
         public override byte ToByte()
         {
-            var value = ulongValue;
-            return (byte)value;
+            return (byte)ulongValue;
         }
 
         public override short ToInt16()
         {
-            var value = ulongValue;
-            return (short)value;
+            return (short)ulongValue;
         }
 
         public override sbyte ToSByte()
         {
-            var value = ulongValue;
-            return (sbyte)value;
+            return (sbyte)ulongValue;
         }
 
         public override AccessorBase AsNumeric()
@@ -198,8 +187,7 @@ public partial class ILInterpreter
 
         public override StackValue Duplicate()
         {
-            var value = objectValue;
-            return new BoxedValue(value);
+            return new BoxedValue(objectValue);
         }
 
         public override object Load()
@@ -253,8 +241,7 @@ public partial class ILInterpreter
         public override void Store(object value)
         {
             rawObject = value;
-            var result = FromObject(value);
-            innerValue = result;
+            innerValue = FromObject(value);
         }
 
         public static unsafe StackValue Add(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
@@ -315,9 +302,7 @@ public partial class ILInterpreter
 
         public override StackValue Duplicate()
         {
-            var item = rawObject;
-            var type = valueType;
-            return new PointerValue(item, type);
+            return new PointerValue(rawObject, valueType);
         }
 
         public override unsafe void* ToPointer()
