@@ -223,8 +223,8 @@ namespace notepad
 			this.Text = "记屎布Beta v0.1";
 			this.MdiChildActivate += new System.EventHandler(this.Frm_main_MdiChildActivate);
 			this.Load += new System.EventHandler(this.MIF_new_Click);
-			this.DragDrop += new System.Windows.Forms.DragEventHandler(this.Frm_children_DragDrop);
-			this.DragEnter += new System.Windows.Forms.DragEventHandler(this.Frm_children_DragEnter);
+			this.DragDrop += new System.Windows.Forms.DragEventHandler(this.Frm_main_DragDrop);
+			this.DragEnter += new System.Windows.Forms.DragEventHandler(this.Frm_main_DragEnter);
 
 		}
 		#endregion
@@ -368,7 +368,7 @@ namespace notepad
 			printdlg.Dispose();
 		}
 
-		private void Frm_children_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
+		private void Frm_main_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
 			Array a;
 			int i=0;
@@ -392,7 +392,7 @@ namespace notepad
 			}
 		}
 
-		private void Frm_children_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
+		private void Frm_main_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
 			// The Link effect lets files be dropped onto the container's own client area.
 			if(e.Data.GetDataPresent(DataFormats.FileDrop))
